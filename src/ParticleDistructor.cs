@@ -70,8 +70,7 @@ public class ParticleDistructor : MonoBehaviour
 
         // Устанавливаем позицию начала и конца луча
         lineRenderer.SetPosition(0, origin);
-        // With no hit, hit.point is the zero vector, so the beam is drawn to the world origin.
-        lineRenderer.SetPosition(1, hit.point);
+        lineRenderer.SetPosition(1, hit.collider != null ? hit.point : origin + direction * maxDistance);
         // Each shot starts its own fade, so overlapping fades can fight over the line's colours.
         StartCoroutine(FadeLine()); 
     }
