@@ -20,7 +20,7 @@ public class JobTests
     static string[] Run(string commands, string prefs = null)
     {
         var dll = Path.Combine(AppContext.BaseDirectory, "Example.dll");
-        var start = new ProcessStartInfo("dotnet", $"\"{dll}\" \"{prefs ?? Path.GetTempFileName()}\"")
+        var start = new ProcessStartInfo("dotnet", $"\"{dll}\" \"{prefs ?? NewPrefs()}\"")
         {
             RedirectStandardInput = true,
             RedirectStandardOutput = true,
@@ -34,6 +34,9 @@ public class JobTests
         return output.Split("scene ");
     }
 
+    /// <summary>A PlayerPrefs file of a test's own, beside the test build; there is none until a value is saved.</summary>
+    static string NewPrefs() => Path.Combine(AppContext.BaseDirectory, Guid.NewGuid() + ".prefs");
+
     static (float x, float y)[] Sprites(string shown, string name) => shown.Split('\n')
         .Where(line => line.StartsWith("sprite " + name + " ")).Select(line => line.Split(' '))
         .Select(w => (float.Parse(w[3], CultureInfo.InvariantCulture), float.Parse(w[4], CultureInfo.InvariantCulture))).ToArray();
@@ -42,7 +45,7 @@ public class JobTests
     public void Job01_PlayerName()
     {
         Assert.Contains("text Name0: unnamed", Run("type Ann\n" + Join + "show\n")[1]);
-        var prefs = Path.GetTempFileName();
+        var prefs = NewPrefs();
         Run("type Ann\nclick SaveName\n", prefs);
         var shown = Run("show\n" + Join + "show\n", prefs);
         Assert.Contains("text InputName: Ann", shown[1]);
@@ -61,7 +64,7 @@ public class JobTests
     [Fact]
     public void UnknownWeaponNameGivesTheAK()
     {
-        var prefs = Path.GetTempFileName();
+        var prefs = NewPrefs();
         File.WriteAllText(prefs, "nameGun\tLaser\n");
         var shown = Run(Join + "show\n", prefs)[1];
         Assert.Contains("sprite AK ", shown);
