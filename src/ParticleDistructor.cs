@@ -151,4 +151,13 @@ public class ParticleDistructor : MonoBehaviour
         magazineText.text = magazine.ToString() + "/" + magazineSize.ToString(); // Выводим количество патронов на экран
         isReloading = false; // Магазин не пустой
     }
+
+    /// <summary>
+    /// A reload cut short by death or leaving the room ends with the object, so the shared flag is
+    /// cleared here for the next game.
+    /// </summary>
+    private void OnDestroy()
+    {
+        isReloading = false;
+    }
 }

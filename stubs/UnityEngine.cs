@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine, UnityEngine.UI, UnityEngine.SceneManagement), written from
-// what src/ calls. It runs frames (Start, FixedUpdate, physics, Update, Invoke, coroutines, Destroy,
-// LoadScene), 2D circle triggers and raycasts, input fed by the host and PlayerPrefs kept in a file.
+// what src/ calls. It runs frames (Start, FixedUpdate, physics, Update, Invoke, coroutines, Destroy with
+// OnDestroy, LoadScene), 2D circle triggers and raycasts, input fed by the host and PlayerPrefs in a file.
 // It draws and plays nothing: renderers, particles and sounds only keep their values.
 // Engine is the host's hook: scene and prefab builders by name, the scene's objects, one frame a Step.
 using System;
@@ -376,8 +376,7 @@ namespace UnityEngine
         /// <summary>Replaces the scene's objects with the ones the named scene's builder makes.</summary>
         public static void Load(string name)
         {
-            foreach (var o in Objects) o.destroyed = true;
-            Objects.Clear();
+            foreach (var o in Objects.ToArray()) Remove(o);
             scene = name;
             Scenes[name]();
         }
@@ -410,6 +409,14 @@ namespace UnityEngine
                 if (b.started && b.enabled && b.gameObject.activeInHierarchy) Send(b, method);
         }
 
+        /// <summary>The object goes; its behaviours that have started get OnDestroy.</summary>
+        static void Remove(GameObject o)
+        {
+            o.destroyed = true;
+            Objects.Remove(o);
+            foreach (var b in o.GetComponents<MonoBehaviour>().Where(b => b.started)) Send(b, "OnDestroy");
+        }
+
         static bool Gone(GameObject o) => o.destroyed || o.transform.parent != null && Gone(o.transform.parent.gameObject);
 
         /// <summary>One frame: network events, Start, FixedUpdate, physics, Update, Invoke, coroutines, Destroy, LoadScene.</summary>
@@ -440,11 +447,7 @@ namespace UnityEngine
                 routines.Remove(t);
                 if (!t.behaviour.gameObject.destroyed) Resume(t.behaviour, t.routine);
             }
-            foreach (var o in Objects.Where(Gone).ToArray())
-            {
-                o.destroyed = true;
-                Objects.Remove(o);
-            }
+            foreach (var o in Objects.Where(Gone).ToArray()) Remove(o);
             if (sceneToLoad != null) Load(sceneToLoad);
             sceneToLoad = null;
             invokes.RemoveAll(t => t.behaviour.gameObject.destroyed);

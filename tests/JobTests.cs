@@ -135,6 +135,15 @@ public class JobTests
         Assert.Contains("text MagazineText: 30/30", shown[5]);
     }
 
+    [Theory]
+    [InlineData("AK", "25/30")]
+    [InlineData("Distructor", "2/3")]
+    public void AReloadCutShortByLeaving_DoesNotStopTheNextGame(string weapon, string magazine)
+    {
+        var shown = Run("click Save" + weapon + "\n" + Join + "hold R\nwait 0.5\nrelease R\nclick LeaveRoom\n" + Join + "hold P\nwait 0.5\nrelease P\nshow\n");
+        Assert.Contains("text MagazineText: " + magazine, shown[1]);
+    }
+
     [Fact]
     public void Job08_BulletFlight()
     {
