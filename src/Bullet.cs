@@ -87,6 +87,11 @@ public class Bullet : MonoBehaviour
         // contact point.
         if (collision.CompareTag("Box"))
         {
+            // Only the owner ends the bullet or spawns the effect; its destroy reaches every client.
+            if (!photonView.IsMine)
+            {
+                return;
+            }
             if (nameBullet == "BarretBullet" || nameBullet == "GrenadeBullet")
             {
                 if (nameBullet == "BarretBullet")
@@ -108,6 +113,10 @@ public class Bullet : MonoBehaviour
         if (collision.CompareTag("Wall"))
            
         {
+            if (!photonView.IsMine)
+            {
+                return;
+            }
             if (nameBullet == "GrenadeBullet")
             {
                 return;

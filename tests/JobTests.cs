@@ -154,6 +154,10 @@ public class JobTests
         var right = Sprites(shown[3], "AKBullet");
         Assert.NotEmpty(right);
         Assert.All(right, b => Assert.True(b.x < 7.2));
+        // Another player's bullets are its client's to end and to leave effects for, not this one's.
+        shown = Run(Join + "peer Bob 0\npeerfire Bob BarretBullet 0 5 90\npeerfire Bob AKBullet 5 0 0\nwait 0.3\nshow\n");
+        Assert.DoesNotContain("sprite BoxEffect", shown[1]);
+        Assert.Single(Sprites(shown[1], "AKBullet"));
     }
 
     [Theory]
