@@ -168,15 +168,15 @@ public class PlayerControl : MonoBehaviour
         float moveY = Input.GetAxis("Vertical");
 
         bool reload = Gun.isReloading; // Реализация замедления при перезарядке
-        Vector3 moveMent = new Vector3(moveX, moveY, 0);
+        Vector3 movement = new Vector3(moveX, moveY, 0);
         if (reload)
         {
             // Halves speed while any Gun reloads, e.g. 9 becomes 4.5.
-            transform.Translate(moveMent * playerSpeed/2 * Time.deltaTime);
+            transform.Translate(movement * playerSpeed/2 * Time.deltaTime);
         }
         else
         {
-            transform.Translate(moveMent * playerSpeed * Time.deltaTime);
+            transform.Translate(movement * playerSpeed * Time.deltaTime);
         }
 
 
