@@ -91,7 +91,7 @@ public class ParticleDistructor : MonoBehaviour
             float alpha = Mathf.Lerp(startColor.a, endColor.a, t);
 
             lineRenderer.startColor = new Color(startColor.r, startColor.g, startColor.b, alpha);
-            lineRenderer.endColor = new Color(startColor.r, startColor.g, startColor.b, alpha); ;
+            lineRenderer.endColor = new Color(startColor.r, startColor.g, startColor.b, alpha);
 
             elapsedTime += Time.deltaTime;
             yield return null;

@@ -191,7 +191,7 @@ public class PlayerControl : MonoBehaviour
             playerSpeed = 9;
             PhotonNetwork.Destroy(gameObject);
             PhotonNetwork.LeaveRoom();
-            SceneManagement.SceneManager.LoadScene("Menu"); ;
+            SceneManagement.SceneManager.LoadScene("Menu");
 
         }
     }
