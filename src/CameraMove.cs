@@ -19,7 +19,7 @@ public class CameraMove : MonoBehaviour
         foreach (GameObject go in players)
         {
             // IsMine is only true for local player.
-            if (PhotonView.Get(go).IsMine == true)
+            if (PhotonView.Get(go).IsMine)
             {
                 target = go.transform;
                 return;
