@@ -134,8 +134,8 @@ public class ParticleDistructor : MonoBehaviour
         }
         Vector3 difference = _camera.ScreenToWorldPoint(Input.mousePosition) - transform.position;
         difference.Normalize();
-        float result = Mathf.Atan2(difference.y, difference.x) * Mathf.Rad2Deg;
-        transform.rotation = Quaternion.Euler(0, 0, result);
+        float angle = Mathf.Atan2(difference.y, difference.x) * Mathf.Rad2Deg;
+        transform.rotation = Quaternion.Euler(0, 0, angle);
     }
 
     IEnumerator Reload() // Корутина по перезарядке магазина
