@@ -82,16 +82,17 @@ public class Bullet : MonoBehaviour
     }
     public void OnTriggerEnter2D(Collider2D collision)
     {
+        // Only the owner resolves a hit, so effects spawn and the destroy happens once, not on
+        // every client.
+        if (!photonView.IsMine) // Если данный сетевой объект пули не принадлежит текущему клиенту
+        {
+            return;
+        }
 
         // Barret and Grenade bullets pass through boxes; only Barret leaves an effect at the
         // contact point.
         if (collision.CompareTag("Box"))
         {
-            // Only the owner ends the bullet or spawns the effect; its destroy reaches every client.
-            if (!photonView.IsMine)
-            {
-                return;
-            }
             if (nameBullet == "BarretBullet" || nameBullet == "GrenadeBullet")
             {
                 if (nameBullet == "BarretBullet")
@@ -113,10 +114,6 @@ public class Bullet : MonoBehaviour
         if (collision.CompareTag("Wall"))
            
         {
-            if (!photonView.IsMine)
-            {
-                return;
-            }
             if (nameBullet == "GrenadeBullet")
             {
                 return;
@@ -127,14 +124,8 @@ public class Bullet : MonoBehaviour
             }
         }
 
-        // Only the owner resolves player hits, so the effect spawns and the destroy happens once,
-        // not on every client.
         if (collision.CompareTag("Player"))
         {
-            if (!photonView.IsMine) // Если данный сетевой объект пули не принадлежит текущему клиенту
-            {
-                return;
-            }
             // The grenade reuses the boxEffect prefab as its blast effect.
             if (nameBullet == "GrenadeBullet")
             {
